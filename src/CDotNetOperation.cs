@@ -53,10 +53,8 @@ namespace WL
 		/// </summary>
 		public static int nGetTypeWL(Type clType)
 		{
-			int	nTypeWL	= Array.IndexOf(s_tabTypeDotNet, clType);
+			int	nTypeWL	= clType.IsArray ? nTYPE_ARR : Array.IndexOf(s_tabTypeDotNet, clType);
 
-			if (clType.IsArray)
-				return nTYPE_ARR;
 			return nTypeWL > 0 ? nTypeWL : nTYPE_OBJET_NET;
 		}
 
