@@ -290,33 +290,37 @@ namespace WL
 			CInfoOperationDotNet	clInfoOperation	=AvantAppelDelegueDotNet(nNbParam);
 			CDotNetOperation		clDotNetOp		=new CDotNetOperation(clInfoOperation);
 
-			// Parameters are pushed in list order, so list index N becomes stack slot N; with
-			// three parameters the slots are 0, 1 and 2.
-			for ( int nIndexParam =0; nIndexParam<nNbParam; nIndexParam++)
-				_bEmpileParametre(clDotNetOp, nIndexParam, GetParam(nIndexParam));
-
-
-
-			// The runtime reports failure by returning 0; any other value counts as success, and
-			// the error text has to be read from the same operation object before anything
-			// releases it.
-			int		rc	=AppelDelegueDotNet( clInfoOperation, nObjectID, nMethodID);
-
-			if ( rc==0)
+			// Closes the operation opened by AvantAppelDelegueDotNet however the call ends, once the
+			// error text has been read from it.
+			try
 			{
-				_xThrowVMErrorDelegueDotNet(clInfoOperation);
+				// Parameters are pushed in list order, so list index N becomes stack slot N; with
+				// three parameters the slots are 0, 1 and 2.
+				for ( int nIndexParam =0; nIndexParam<nNbParam; nIndexParam++)
+					_bEmpileParametre(clDotNetOp, nIndexParam, GetParam(nIndexParam));
+
+
+
+				// The runtime reports failure by returning 0; any other value counts as success, and
+				// the error text has to be read from the same operation object before anything
+				// releases it.
+				int		rc	=AppelDelegueDotNet( clInfoOperation, nObjectID, nMethodID);
+
+				if ( rc==0)
+				{
+					_xThrowVMErrorDelegueDotNet(clInfoOperation);
+				}
+
+				// The value handed back to the caller is always null; no result is read back from the
+				// runtime stack.
+				Object oRetVal = null;
+
+				return oRetVal;
 			}
-
-			// The value handed back to the caller is always null; no result is read back from the
-			// runtime stack.
-			Object oRetVal = null;
-
-			// Closes the operation opened by AvantAppelDelegueDotNet; this line runs only when the
-			// call returned non-zero, because a zero result leaves the method through the
-			// exception above.
-			ApresAppelDelegueDotNet(clInfoOperation);
-
-			return oRetVal;
+			finally
+			{
+				ApresAppelDelegueDotNet(clInfoOperation);
+			}
 		}
 
 		/// <summary>
@@ -330,18 +334,26 @@ namespace WL
 			CInfoOperationDotNet	clInfoOperation	=AvantAppelDelegueDotNet(2);
 			CDotNetOperation		clDotNetOp		=new CDotNetOperation(clInfoOperation);
 
-			// Both event values go through the object path whatever their runtime type, so a
-			// handler sees them as .NET object references, never as converted elementary values.
-			clDotNetOp.SetPile_OBJET_NET( 0, src);
-			clDotNetOp.SetPile_OBJET_NET( 1, args);
-
-			// Same success rule as in ExecuteDelegate: a zero result means failure and becomes an
-			// exception built from the runtime's error text.
-			int		rc	=AppelDelegueDotNet( clInfoOperation, nObjectID, nMethodID);
-
-			if ( rc==0)
+			// Closed the same way as in ExecuteDelegate.
+			try
 			{
-				_xThrowVMErrorDelegueDotNet(clInfoOperation);
+				// Both event values go through the object path whatever their runtime type, so a
+				// handler sees them as .NET object references, never as converted elementary values.
+				clDotNetOp.SetPile_OBJET_NET( 0, src);
+				clDotNetOp.SetPile_OBJET_NET( 1, args);
+
+				// Same success rule as in ExecuteDelegate: a zero result means failure and becomes an
+				// exception built from the runtime's error text.
+				int		rc	=AppelDelegueDotNet( clInfoOperation, nObjectID, nMethodID);
+
+				if ( rc==0)
+				{
+					_xThrowVMErrorDelegueDotNet(clInfoOperation);
+				}
+			}
+			finally
+			{
+				ApresAppelDelegueDotNet(clInfoOperation);
 			}
 		}
 

@@ -55,6 +55,8 @@ typedef struct { int nNb; VALEUR *tab; VALEUR vLue; char *sErreur; size_t nErreu
 /* The instances that came back, $1 to $N; $0 is the null pointer. */
 static void *g_tabInstance[1 << 12];
 static int g_nInstance;
+/* Operations opened by AvantAppelDelegueDotNet and not yet closed by ApresAppelDelegueDotNet */
+static int g_nOuverte;
 
 static int NumeroInstance(void *p)
 {
@@ -590,9 +592,9 @@ static void FinOperation(OPERATION *op)
 }
 
 /* The record is malloc'ed: the marshaller copies it and frees it. */
-EXPORT CInfoOperationDotNet *AvantAppelDelegueDotNet(int nNbParametre) { return NouvelleOperation(nNbParametre); }
+EXPORT CInfoOperationDotNet *AvantAppelDelegueDotNet(int nNbParametre) { g_nOuverte++; return NouvelleOperation(nNbParametre); }
 
-EXPORT void ApresAppelDelegueDotNet(CInfoOperationDotNet *o) { FinOperation(o->pOperation); }
+EXPORT void ApresAppelDelegueDotNet(CInfoOperationDotNet *o) { g_nOuverte--; FinOperation(o->pOperation); }
 
 /* Runs a procedure of the machine: here, prints its two handles and its parameters. */
 EXPORT int AppelDelegueDotNet(CInfoOperationDotNet *o, void *pObjet, void *pProcedure)
@@ -766,6 +768,7 @@ static int ExecuteLigne(CInfoManipDotNet *pManip, char *sLigne)
  * field of the table less pDelegate, then its class (assembly|namespace|class) or instance ($N),
  * then its method (Nom, or Nom(signature)), field or property (a name or an index) or second
  * instance, then the values of slots 0 to N-1 as TYPE:text. Blank lines and # lines are skipped.
+ * At the end, a last line counts the operations of AvantAppelDelegueDotNet left open, if any.
  */
 EXPORT int RunDotNet(CInfoManipDotNet *pManip)
 {
@@ -782,5 +785,7 @@ EXPORT int RunDotNet(CInfoManipDotNet *pManip)
 		free(sCopie);
 	}
 	free(sLigne);
+	if (g_nOuverte)
+		printf("RunDotNet ! %d AvantAppelDelegueDotNet left open\n", g_nOuverte);
 	return 1;
 }

@@ -31,6 +31,9 @@ namespace WL.Tests
 			Assert.Equal("AppelInstance = 1 OBJET_NET:$0", tabSortie[tabSortie.Length - 1]);
 		}
 
+		/// <summary>
+		/// Both calls close their operation: else the machine's last line counts those left open.
+		/// </summary>
 		[Fact]
 		public void ExecuteDelegate_ErreurDeLaMachineEtEvenement()
 		{
