@@ -1017,43 +1017,42 @@ namespace WL
 		/// </summary>
 		public void Run()
 		{
-			int	nRes;
 			try
 			{
 				// The three imports name the same entry point at different locations; each attempt
 				// returns as soon as the call comes back, so a later location is only tried when
 				// loading or binding the previous one throws.
-				nRes	= RunDotNet_Relatif(m_clManipDotNet);
+				RunDotNet_Relatif(m_clManipDotNet);
 				return;
 			}
-			catch(Exception e)
+			catch(Exception)
 			{
 				
 			}
 			
 			try
 			{
-				nRes	= RunDotNet_FrameworkDefaut(m_clManipDotNet);
+				RunDotNet_FrameworkDefaut(m_clManipDotNet);
 				return;
 			}
-			catch(Exception e)
+			catch(Exception)
 			{
 				
 			}
 
 			try
 			{
-				nRes	= RunDotNet_FrameworkStorage(m_clManipDotNet);
+				RunDotNet_FrameworkStorage(m_clManipDotNet);
 				return;
 			}
-			catch(Exception e)
+			catch(Exception)
 			{
 				
 			}
 
 			// When all three attempts threw, the relative location is called once more outside any
 			// handler, so that load failure reaches the caller instead of being swallowed.
-			nRes = RunDotNet_Relatif(m_clManipDotNet);
+			RunDotNet_Relatif(m_clManipDotNet);
 		}
 		
 		/// <summary>
