@@ -54,7 +54,7 @@ namespace WL
 		{
 			// A zero pointer maps to null; any other pointer must come from pGetPointerForThis or
 			// the cast throws.
-			if (pInstance == (IntPtr)0)
+			if (pInstance == IntPtr.Zero)
 				return null;
 
             return (CDotNetInstance)Marshal.GetObjectForIUnknown(pInstance);
@@ -94,7 +94,7 @@ namespace WL
                 System.Type clType2 = clObjet2.GetType();
 
                 // Si les deux sont des classes un peu plus rapides
-                if (clType1.IsClass == true && clType2.IsClass)
+                if (clType1.IsClass && clType2.IsClass)
                 {
                     // Si les adresses mémoire des classes sont différentes, le & WL renvoyé est bien 
                     // différent.
