@@ -15,8 +15,8 @@ namespace WL
             // Only the text after the last backslash is used, so a full path is loaded from the
             // current lookup context rather than from its directory; an input without a backslash
             // is kept whole.
-            string[] s3 = sAssemblage.Split('\\');
-            string sLastPart = s3[s3.Length-1];
+            string[] tabMorceauxChemin = sAssemblage.Split('\\');
+            string sLastPart = tabMorceauxChemin[tabMorceauxChemin.Length-1];
           
             // Each attempt swallows its exception so that a failure falls through to the next,
             // looser attempt; if all four fail the caller gets null.
@@ -42,8 +42,8 @@ namespace WL
                 if (clAssemblage == null)
                 {
                     // On retient seulement le premier morceau du nom de l assemblage ( pas les extensions )
-                    string[] s2 = sLastPart.Split('.');       
-                    string sBaseName = s2[0];
+                    string[] tabMorceauxNom = sLastPart.Split('.');       
+                    string sBaseName = tabMorceauxNom[0];
                     try
                     {           
                         // On essaye un Load From             
