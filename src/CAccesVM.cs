@@ -313,9 +313,7 @@ namespace WL
 
 				// The value handed back to the caller is always null; no result is read back from the
 				// runtime stack.
-				Object oRetVal = null;
-
-				return oRetVal;
+				return null;
 			}
 			finally
 			{
